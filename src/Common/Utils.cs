@@ -1193,11 +1193,11 @@ namespace Dig.Common
 		}
 
         // Event to log without any parameters
-        public static void LogEvent(string eventName, bool logToUA, bool logToFlurry)
+        public static void LogEvent(string eventName, bool logToUA = false, bool logToFlurry = true)
 		{
 			LogEvent(eventName, (Dictionary<string, string>)null, logToUA, logToFlurry);
 		}
-		public static void LogEvent(string eventName, string parameterName, string parameterValue, bool logToUA, bool logToFlurry)
+		public static void LogEvent(string eventName, string parameterName, string parameterValue, bool logToUA = false, bool logToFlurry = true)
 		{
 			Dictionary<string, string> parameters = new Dictionary<string, string>();
 			parameters.Add(parameterName, parameterValue);
@@ -1496,7 +1496,7 @@ namespace Dig.Common
 				}
 
 				// If it's a consumable, or we haven't already handled this purchase..
-				if (iap.Category == IAPDefinitions.IAPGroup.Consumable || !(playerData.IAPsHandled.ToString().Contains(iap.ID.ToString())))
+				if (iap.Category == IAPDefinitions.IAPCategory.Consumable || !(playerData.IAPsHandled.ToString().Contains(iap.ID.ToString())))
 					addTracking = true;
 
 				iapManager.MarkQueuedIAPAsHandled(iap.ID.ToString());

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Dig
+{
+    /// <summary>
+    /// The game state's pool of reusable in-game objects.
+    /// </summary>
+    public class ObjectPoolManager : MonoBehaviour
+    {
+    }
+}
