@@ -1,33 +1,10 @@
-using UnityEngine;
-
 namespace Dig
 {
     /// <summary>
-    /// The info popup of the title screen. It starts hidden.
+    /// The info popup of the title screen: a popup like the help menu's, shown and closed the same
+    /// way. It starts hidden.
     /// </summary>
-    public class InfoScreen : MonoBehaviour
+    public class InfoScreen : HelpMenu
     {
-        public PopupDialog PopupScript;
-
-        private void Start()
-        {
-            PopupScript.Hide(false);
-        }
-
-        public void Show(bool animate)
-        {
-            PopupScript.Show(animate);
-        }
-
-        /// <summary>True when the press closed the open popup.</summary>
-        public bool HandleBackButton()
-        {
-            if (PopupScript.IsActive())
-            {
-                PopupScript.Hide(true);
-                return true;
-            }
-            return false;
-        }
     }
 }
