@@ -339,6 +339,7 @@ namespace Dig
         {
         	Utils.gameState = null; 
             Utils.ActiveLevelNumber = null;
+            Utils.currentLevelOriginalData = null;
 
             Utils.playerSave = new PlayerSave(); 
 

@@ -1,0 +1,86 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using StandIn;
+using Dig.Common;
+
+namespace Dig.Tests
+{
+    /// <summary>Job 1: boot and title.</summary>
+    public class BootTests
+    {
+        [Fact]
+        public void SplashGivesWayToTheMenuAndTheTitleAnimatesIn()
+        {
+            Fresh.App();
+            Host.LoadScene(Example.Scenes.Splash);
+            Host.RunSeconds(0.5f);
+            Assert.Equal(Example.Scenes.Splash, Host.ActiveScene);
+
+            Host.RunSeconds(1.5f);
+            Assert.Equal(Example.Scenes.Menu, Host.ActiveScene);
+            TitleScreen title = Host.FindComponent<TitleScreen>();
+            Assert.True(Fresh.Errors.Count == 0, string.Join("\n", Fresh.Errors));
+            Assert.True(title.Animating);
+            Assert.False(Host.Find("TS_StartButton").activeSelf);
+
+            Host.RunSeconds(6f);
+            Assert.False(title.Animating);
+            Assert.True(title.TitleFinishedAnimating);
+            Assert.True(Host.Find("TS_StartButton").activeInHierarchy);
+            Assert.Empty(Fresh.Errors);
+        }
+
+        [Fact]
+        public void TitleButtonsOpenNewsSettingsInfoAndTheStudiosPages()
+        {
+            Fresh.App();
+            Fresh.Boot();
+            Host.RunSeconds(6f);
+            Assert.False(Look.Shown("NewsPopup"));
+            Look.Tap("TS_News");
+            Assert.True(Look.Shown("NewsPopup"));
+            Look.Tap("NS_CloseButton");
+            Assert.False(Look.Shown("NewsPopup"));
+            Look.Tap("TS_Settings");
+            Assert.True(Look.Shown("SettingsPopup"));
+            Look.Tap("Settings_Close");
+            Assert.False(Look.Shown("SettingsPopup"));
+            Look.Tap("TS_Info");
+            Assert.True(Look.Shown("InfoPopup"));
+            Assert.False(Look.Shown("SettingsPopup") || Look.Shown("NewsPopup"));
+            Look.Back();
+            Assert.False(Look.Shown("InfoPopup"));
+            Assert.Empty(Host.Recorded("url"));
+
+            Look.Tap("TS_Facebook");
+            Look.Tap("TS_Twitter");
+            Assert.Equal(new[] { "https://www.facebook.com/ExampleGamesStudio", "https://twitter.com/examplegamesstudio" }, Host.Recorded("url"));
+            Assert.Equal(new[] { "View Title News", "View Title Settings", "View Title Info" }, Host.Recorded("flurry").Where(e => e.StartsWith("View Title ")));
+            Look.Clean();
+        }
+
+        [Fact]
+        public void NewNewsWaitsForTheTitleAndAutoLoginSignsIn()
+        {
+            Fresh.App();
+            Fresh.Saved(() => Utils.playerData.AutoGameHubLogin = true);
+            using (WebServer server = new WebServer())
+            {
+                server.Put("/downloads/news/1.pt", "8|Fresh levels||STORE\r\n");
+                server.Put("/downloads/news/2.pt", "8");
+                Fresh.Boot();
+                Host.RunSeconds(1f);
+                Assert.True(Host.FindComponent<TitleScreen>().Animating);
+                Assert.False(Look.Shown("NewsPopup"));
+                Assert.Contains("signed in", Host.Recorded("social"));
+
+                Host.RunSeconds(5f);
+                Assert.True(Look.Shown("NewsPopup"));
+                Assert.Equal("Fresh levels", Look.Text("NS_NewsButtonLargeText"));
+            }
+            Look.Clean();
+        }
+    }
+}
