@@ -124,11 +124,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return PrefsFile.Values.TryGetValue(key, out object value) && value is int number ? number : 0;
         }
 
-        public static bool HasKey(string key)
-        {
-            return PrefsFile.Values.ContainsKey(key);
-        }
-
         public static void DeleteAll()
         {
             PrefsFile.Values.Clear();

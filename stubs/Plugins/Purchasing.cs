@@ -143,11 +143,6 @@ namespace UnityEngine.Purchasing
     {
         internal readonly List<Product> products = new List<Product>();
 
-        public Product[] all
-        {
-            get { return products.ToArray(); }
-        }
-
         public Product WithID(string id)
         {
             return products.Find(p => p.definition.id == id);
@@ -178,7 +173,6 @@ namespace UnityEngine.Purchasing.Security
     public interface IPurchaseReceipt
     {
         string productID { get; }
-        string transactionID { get; }
     }
 
     public class IAPSecurityException : Exception
@@ -207,7 +201,6 @@ namespace UnityEngine.Purchasing.Security
         private sealed class Receipt : IPurchaseReceipt
         {
             public string productID { get; set; }
-            public string transactionID { get; set; }
         }
 
         /// <summary>Reads the store's receipt; one it can't read, or one for another app, throws.</summary>
@@ -227,7 +220,6 @@ namespace UnityEngine.Purchasing.Security
                             new Receipt
                             {
                                 productID = payload.RootElement.GetProperty("productId").GetString(),
-                                transactionID = root.GetProperty("TransactionID").GetString(),
                             },
                         };
                     }

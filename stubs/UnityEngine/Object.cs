@@ -208,11 +208,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public T[] GetComponentsInChildren<T>() where T : class
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
         private void CollectInChildren<T>(List<T> found, bool includeInactive) where T : class
         {
             if (!includeInactive && !activeInHierarchy)
@@ -324,14 +319,9 @@ namespace UnityEngine
         {
             Engine.StopCoroutines(this);
         }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         internal Transform parentTransform;
@@ -408,15 +398,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Transform root
-        {
-            get { return parentTransform == null ? this : parentTransform.root; }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<Transform>(children).GetEnumerator();
-        }
     }
 
     public class RectTransform : Transform

@@ -177,11 +177,6 @@ namespace UnityEngine
             return a > b ? a : b;
         }
 
-        public static float Min(float a, float b)
-        {
-            return a < b ? a : b;
-        }
-
         public static float Clamp01(float value)
         {
             return value < 0f ? 0f : (value > 1f ? 1f : value);

@@ -27,11 +27,6 @@ namespace UnityEngine
 
         public string url { get; }
 
-        public bool isDone
-        {
-            get { return download.IsCompleted; }
-        }
-
         public string error
         {
             get
