@@ -78,17 +78,11 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            Engine.Record("ads", "load rewarded video " + adUnitId);
-            Engine.nextFrame.Add(() =>
+            StandIn.Ads.Load("rewarded video " + adUnitId, () =>
             {
-                if (StandIn.Ads.NoFill)
-                {
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
-                    return;
-                }
                 loaded = true;
                 OnAdLoaded?.Invoke(this, EventArgs.Empty);
-            });
+            }, failed => OnAdFailedToLoad?.Invoke(this, failed));
         }
 
         public void Show()
@@ -122,17 +116,11 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            Engine.Record("ads", "load banner " + adUnitId);
-            Engine.nextFrame.Add(() =>
+            StandIn.Ads.Load("banner " + adUnitId, () =>
             {
-                if (StandIn.Ads.NoFill)
-                {
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
-                    return;
-                }
                 loaded = true;
                 OnAdLoaded?.Invoke(this, EventArgs.Empty);
-            });
+            }, failed => OnAdFailedToLoad?.Invoke(this, failed));
         }
 
         public void Show()
@@ -165,6 +153,9 @@ namespace GoogleMobileAds.Api
 
 namespace StandIn
 {
+    using System;
+    using GoogleMobileAds.Api;
+
     /// <summary>The ad network's side of the stand-in.</summary>
     public static class Ads
     {
@@ -175,5 +166,18 @@ namespace StandIn
 
         /// <summary>While set, every ad request fails to load.</summary>
         public static bool NoFill { get; set; }
+
+        /// <summary>An ad request answers on the next frame: loaded, or failed while NoFill is set.</summary>
+        internal static void Load(string what, Action loaded, Action<AdFailedToLoadEventArgs> failed)
+        {
+            UnityEngine.Engine.Record("ads", "load " + what);
+            UnityEngine.Engine.nextFrame.Add(() =>
+            {
+                if (NoFill)
+                    failed(new AdFailedToLoadEventArgs { Message = "No fill" });
+                else
+                    loaded();
+            });
+        }
     }
 }

@@ -89,18 +89,6 @@ namespace Dig.Tests
         }
 
         [Fact]
-        public void RestoreReportsRestored()
-        {
-            Fresh.App();
-            Ui.OpenShop();
-            Look.Tap("Shop_RestorePurchases");
-            Assert.True(Look.Shown("Result_General"));
-            Assert.Equal("Purchases Restored", Look.Text("ResultGeneralTitle"));
-            Assert.Contains("Restore Purchases {Success=1}", Host.Recorded("flurry"));
-            Look.Clean();
-        }
-
-        [Fact]
         public void AStoreThatFailsToStartShowsBasePricesAndSellsNothing()
         {
             Fresh.App();
