@@ -5,6 +5,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using StandIn;
+using Dig.Common;
 
 namespace Dig.Example
 {
@@ -73,10 +74,7 @@ namespace Dig.Example
                         Look();
                         break;
                     case "quit":
-                        // Leaving a phone app pauses it first; that is when the game saves.
-                        Host.Pause();
-                        Report(before, ref mark);
-                        return 0;
+                        return Quit(before, ref mark);
                     case "help":
                         Console.WriteLine(Help);
                         break;
@@ -84,16 +82,35 @@ namespace Dig.Example
                         Console.WriteLine("  unknown command; " + Help);
                         break;
                 }
+                if (Host.Events.Skip(mark).Any(e => e.Kind == "quit"))
+                    return Quit(before, ref mark);
                 Report(before, ref mark);
             }
             return 0;
         }
 
-        /// <summary>On screen: active, and not parked far off as the menus park what they hide.</summary>
-        private static bool OnScreen(GameObject gameObject)
+        /// <summary>The quit command, and the game's own Application.Quit, end the program.</summary>
+        private static int Quit(Dictionary<string, Seen> before, ref int mark)
         {
-            Vector3 position = gameObject.transform.position;
-            return gameObject.activeInHierarchy && Math.Abs(position.x) < 3000 && Math.Abs(position.y) < 3000;
+            // Leaving a phone app pauses it first; that is when the game saves.
+            Host.Pause();
+            Report(before, ref mark);
+            return 0;
+        }
+
+        /// <summary>
+        /// On screen: active, and inside the camera's view, as big as the game computes it, so what
+        /// the menus park beside the view to hide it is off screen.
+        /// </summary>
+        private static Func<GameObject, bool> OnScreen()
+        {
+            tk2dCamera camera = Host.Objects().Select(o => o.GetComponent<tk2dCamera>()).FirstOrDefault(c => c != null && c.gameObject.activeInHierarchy);
+            Vector3 centre = camera != null ? camera.transform.position : Vector3.zero;
+            return gameObject =>
+            {
+                Vector3 position = gameObject.transform.position;
+                return gameObject.activeInHierarchy && Math.Abs(position.x - centre.x) <= Utils.AdjustedScreenWidth / 2 && Math.Abs(position.y - centre.y) <= Utils.AdjustedScreenHeight / 2;
+            };
         }
 
         private static string PathOf(GameObject gameObject)
@@ -105,13 +122,14 @@ namespace Dig.Example
         private static Dictionary<string, Seen> Snapshot()
         {
             Dictionary<string, Seen> seen = new Dictionary<string, Seen>();
+            Func<GameObject, bool> onScreen = OnScreen();
             foreach (GameObject gameObject in Host.Objects())
             {
                 TextMeshPro text = gameObject.GetComponent<TextMeshPro>();
                 tk2dBaseSprite sprite = gameObject.GetComponent<tk2dBaseSprite>();
                 seen[PathOf(gameObject)] = new Seen
                 {
-                    Visible = OnScreen(gameObject),
+                    Visible = onScreen(gameObject),
                     Text = text != null ? text.text : null,
                     Sprite = sprite != null ? sprite.spriteName : null,
                 };
@@ -174,7 +192,7 @@ namespace Dig.Example
         private static void Look()
         {
             Console.WriteLine("  scene " + Host.ActiveScene);
-            List<GameObject> onScreen = Host.Objects().Where(OnScreen).ToList();
+            List<GameObject> onScreen = Host.Objects().Where(OnScreen()).ToList();
             foreach (GameObject popup in onScreen.Where(o => o.GetComponent<PopupDialog>() != null))
                 Console.WriteLine("  popup  " + PathOf(popup));
             foreach (GameObject gameObject in onScreen)

@@ -277,7 +277,7 @@ namespace Dig.Example
             title.Logo = Sprite("Logo", node, "Title_Logo");
             tk2dButton play = SlicedButton("TS_StartButton", node, "MainMenuButton", "Menu_Button_Green");
             title.PlayButton = play.GetComponent<tk2dSlicedSprite>();
-            title.PlayButtonLabel = Text("PlayLabel", play.gameObject);
+            title.PlayButtonLabel = Label("PlayLabel", play.gameObject, "Title/Start").GetComponent<TextMeshPro>();
             title.InfoSprite = Button("TS_Info", node, "MainMenuButton", "Title_Info").GetComponent<tk2dSprite>();
             title.SettingsSprite = Button("TS_Settings", node, "MainMenuButton", "Title_Settings").GetComponent<tk2dSprite>();
             title.FacebookSprite = Button("TS_Facebook", node, "MainMenuButton", "Title_Facebook").GetComponent<tk2dSprite>();
@@ -416,6 +416,7 @@ namespace Dig.Example
             SettingsScreen settings = Add<SettingsScreen>(node);
             settings.popupScript = Popup("SettingsPopup", node);
             GameObject popup = settings.popupScript.gameObject;
+            Label("SettingsTitle", popup, "Settings/Title");
             Button("Settings_Close", popup, "SettingsButton", "Menu_Button_Close");
             settings.SoundSprite = Button("Settings_ToggleSound", popup, "SettingsButton", "Menu_Icon_Sound_On").GetComponent<tk2dSprite>();
             settings.MusicSprite = Button("Settings_ToggleMusic", popup, "SettingsButton", "Menu_Icon_Music_On").GetComponent<tk2dSprite>();
@@ -424,16 +425,19 @@ namespace Dig.Example
             settings.CheckedSprite_VideoAds = Sprite("VideoAdsChecked", settings.VideoAdToggleButton, "Menu_Checkbox_Checked").gameObject;
             settings.EffectsToggleButton = Button("Settings_ToggleEffects", popup, "SettingsButton", "Menu_Checkbox").gameObject;
             settings.CheckedSprite_Effects = Sprite("EffectsChecked", settings.EffectsToggleButton, "Menu_Checkbox_Checked").gameObject;
-            Button("Settings_ResetProgress", popup, "SettingsButton", "Menu_Button_Grey");
-            Button("Settings_RestorePurchases", popup, "SettingsButton", "Menu_Button_Grey");
+            Button("Settings_ResetProgress", popup, "SettingsButton", "Menu_Button_Grey", "Settings/ResetProgress");
+            Button("Settings_RestorePurchases", popup, "SettingsButton", "Menu_Button_Grey", "Settings/RestorePurchases");
+            Label("LanguageTitle", popup, "Settings/Language");
 
             string[] languages = { "English", "French", "German", "Spanish", "Portuguese", "Russian", "Turkish", "ChineseSimplified", "ChineseTraditional", "Italian" };
             for (int i = 0; i < languages.Length; i++)
                 settings.LanguageButtons[i] = SlicedButton("Settings_Language_" + languages[i], popup, "SettingsButton", "Menu_Button_Grey").GetComponent<tk2dSlicedSprite>();
 
             settings.resetScreen = Popup("ResetScreen", node);
-            foreach (string name in new[] { "Settings_Reset_OK", "Settings_Reset_Cancel", "Settings_Reset_Close" })
-                Button(name, settings.resetScreen.gameObject, "SettingsButton", "Menu_Button_Grey");
+            Label("ResetText", settings.resetScreen.gameObject, "Settings/ResetConfirm");
+            Button("Settings_Reset_OK", settings.resetScreen.gameObject, "SettingsButton", "Menu_Button_Grey", "Settings/Reset_OK");
+            Button("Settings_Reset_Cancel", settings.resetScreen.gameObject, "SettingsButton", "Menu_Button_Grey", "Settings/Reset_Cancel");
+            Button("Settings_Reset_Close", settings.resetScreen.gameObject, "SettingsButton", "Menu_Button_Grey");
             return settings;
         }
 

@@ -6,7 +6,9 @@ namespace Dig
     /// <summary>
     /// Sits on the root of the persistent objects and hands them to Utils. The root is kept across
     /// scenes. A second copy, built when its scene loads again, deactivates itself before the
-    /// objects under it wake (this script runs first), then removes itself.
+    /// objects under it wake (this script runs first), then removes itself. The first copy starts
+    /// the analytics session and logs the launch, which on a first launch takes the device's
+    /// language.
     /// </summary>
     public class PersistentObjects : MonoBehaviour
     {
@@ -41,6 +43,9 @@ namespace Dig
             Utils.adManager = AdManager;
 
             DontDestroyOnLoad(gameObject);
+
+            Utils.StartFlurrySession();
+            Utils.LogGameLoad();
         }
     }
 }

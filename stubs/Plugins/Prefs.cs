@@ -1,7 +1,8 @@
 // Stand-in for the device's preferences store that Anti-Cheat's ObscuredPrefs and I2's language
 // choice write to: one plain, readable JSON file, so a save can be prepared by hand. Its path
 // comes from the setting OBSCURED_PREFS_FILE, by default ~/.standin/prefs.json. Values live in
-// memory until Save writes the file; a reset reads the file again.
+// memory until Save writes the file; a reset reads the file again. A missing or empty file is
+// an empty store.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,9 +46,10 @@ namespace UnityEngine
         private static Dictionary<string, object> Read()
         {
             Dictionary<string, object> read = new Dictionary<string, object>();
-            if (!File.Exists(FilePath))
+            string text = File.Exists(FilePath) ? File.ReadAllText(FilePath) : string.Empty;
+            if (text.Trim().Length == 0)
                 return read;
-            using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(FilePath)))
+            using (JsonDocument document = JsonDocument.Parse(text))
             {
                 foreach (JsonProperty property in document.RootElement.EnumerateObject())
                 {

@@ -1,8 +1,10 @@
 // Stand-in for Unity's static services: Time (driven by the host's frames, not the wall clock),
 // Input (set by the host for one frame), Screen, Display and SystemInfo (a plain portrait phone),
-// Application (OpenURL and Quit recorded), Debug (recorded) and Resources.
+// Application (OpenURL and Quit recorded, the system language read from the process's UI culture),
+// Debug (recorded) and Resources.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -165,20 +167,33 @@ namespace UnityEngine
         Turkish = 37,
         ChineseSimplified = 40,
         ChineseTraditional = 41,
+        Unknown = 42,
     }
 
     public static class Application
     {
         public static RuntimePlatform platform = RuntimePlatform.Android;
         public static string identifier = "com.example.standin";
-        public static SystemLanguage systemLanguage = SystemLanguage.English;
+
+        /// <summary>The machine's UI language (LANG on Linux); one the enum lacks, or none, is Unknown.</summary>
+        public static SystemLanguage systemLanguage
+        {
+            get
+            {
+                CultureInfo culture = CultureInfo.CurrentUICulture;
+                if (culture.TwoLetterISOLanguageName == "zh")
+                    return culture.Name.Contains("Hant") || culture.Name is "zh-TW" or "zh-HK" or "zh-MO" ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
+                string name = culture.EnglishName.Split(" (")[0];
+                return Enum.TryParse(name, out SystemLanguage language) ? language : SystemLanguage.Unknown;
+            }
+        }
 
         public static void OpenURL(string url)
         {
             Engine.Record("url", url);
         }
 
-        /// <summary>Recorded; the host process goes on.</summary>
+        /// <summary>Recorded; the example ends when it sees it.</summary>
         public static void Quit()
         {
             Engine.Record("quit", "Application.Quit");

@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using I2.Loc;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -30,6 +32,20 @@ namespace Dig.Tests
             Assert.True(title.TitleFinishedAnimating);
             Assert.True(Host.Find("TS_StartButton").activeInHierarchy);
             Assert.Empty(Fresh.Errors);
+        }
+
+        [Fact]
+        public void AFirstLaunchStartsTheSessionAndTakesTheDevicesLanguage()
+        {
+            Fresh.App();
+            CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("de-DE");
+            Fresh.Boot();
+            Assert.Equal("session started", Host.Recorded("flurry")[0]);
+            Assert.StartsWith("Game Load {Game Loaded=1,", Host.Recorded("flurry")[1]);
+            Assert.Equal(Utils.LANG_GERMAN, LocalizationManager.CurrentLanguage);
+            Assert.Equal(Utils.LANG_GERMAN, Utils.playerData.DefaultLanguage);
+            Assert.Equal("Spielen", Look.Text("PlayLabel"));
+            Look.Clean();
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -31,6 +32,8 @@ namespace Dig.Tests
             if (prefsJson != null)
                 File.WriteAllText(PrefsFile, prefsJson);
             Environment.SetEnvironmentVariable("OBSCURED_PREFS_FILE", PrefsFile);
+            // A phone set to English, whatever this machine's language.
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");
             WebServer.PointAtNothing();
             Host.Echo = null;
             Host.Reset();

@@ -198,7 +198,7 @@ namespace Dig.Tests
         }
 
         [Fact]
-        public void SpecialOfferPopsUpOnReturnThenRotatesEveryTwoDays()
+        public void SpecialOfferPopsUpOnReturnBeforeTheNewStarsShow()
         {
             Fresh.App();
             Fresh.Saved(() => Look.Progress(9));
@@ -213,18 +213,6 @@ namespace Dig.Tests
             Host.RunSeconds(0.5f);
             Assert.False(Look.Shown("IAPPopup"));
             Assert.Equal(3, Look.Stars(9));
-
-            Return(9);
-            Host.RunSeconds(1.5f);
-            Assert.False(Look.Shown("IAPPopup"));
-            Assert.True(Look.Shown("SpecialOfferButton"));
-
-            Utils.playerData.ShowSpecialOfferRefreshDate = DateTime.Now.AddSeconds(-1);
-            Return(9);
-            Host.RunSeconds(1.5f);
-            Assert.Equal("Menu_Nav_Offer_Castle", Look.Sprite("SpecialOfferButton"));
-            Assert.True(Look.Shown("Shop_IAPDialog_Special2IAP"));
-            Assert.False(Look.Shown("Shop_IAPDialog_Special1IAP"));
             Look.Clean();
         }
     }

@@ -19,7 +19,6 @@ namespace Dig.Tests
         public void SoundMusicVibrateAndLanguageAreKeptAcrossARestart()
         {
             Fresh.App();
-            Fresh.Saved(() => Utils.playerData.DefaultLanguage = Utils.LANG_ENGLISH);
             OpenFromTitle();
             UnityEngine.AudioSource music = Utils.gameAudioManager.MusicSource;
             UnityEngine.AudioSource sounds = Utils.gameAudioManager.SoundSource;
@@ -90,6 +89,7 @@ namespace Dig.Tests
             Assert.Contains("Settings {Reset Game=Yes}", Host.Recorded("flurry"));
             Host.RunSeconds(1.5f);
             Assert.Equal(Example.Scenes.Menu, Host.ActiveScene);
+            Assert.Single(Host.Recorded("flurry").FindAll(e => e.StartsWith("Game Load")));
             Host.RunSeconds(6f);
             Look.Tap("TS_StartButton");
             Assert.Equal(1, Look.Page());

@@ -96,7 +96,7 @@ namespace Dig.Tests
             Assert.Equal("Treasure Totem", Shown(card.TitleLabel));
             card.ShowSellTrap(30);
             Assert.Equal(Utils.SupportType.None, card.CurrentSupportType);
-            Assert.Equal("Sell this trap for 30 gold.", Shown(card.DescriptionLabel));
+            Assert.Equal("Sell this trap for 30 crystals.", Shown(card.DescriptionLabel));
         }
 
         [Fact]

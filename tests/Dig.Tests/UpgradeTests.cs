@@ -5,7 +5,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 13: the upgrade alert and hint, the upgrade, help and info screens.</summary>
+    /// <summary>Job 13: the upgrade alert and hint and the upgrade screen; help and info open and close in BackButtonTests.</summary>
     public class UpgradeTests
     {
         private static void Back()
@@ -69,27 +69,6 @@ namespace Dig.Tests
             Back();
             Assert.False(Look.Shown("UpgradesAvailableMessage"));
             Assert.True(Look.Shown("UpgradeAlert"));
-            Look.Clean();
-        }
-
-        [Fact]
-        public void HelpAndInfoOpenAndCloseWithBack()
-        {
-            Fresh.App();
-            Fresh.Boot();
-            Host.RunSeconds(6f);
-            Look.Tap("TS_Info");
-            Assert.True(Look.Shown("InfoPopup"));
-            Back();
-            Assert.False(Look.Shown("InfoPopup"));
-            Assert.False(Look.Shown("QuitScreen"));
-
-            Look.Tap("TS_StartButton");
-            Look.Tap("MM_Help");
-            Assert.True(Look.Shown("HelpPopup"));
-            Back();
-            Assert.False(Look.Shown("HelpPopup"));
-            Assert.Equal(Vector3.zero, Host.Find("MainMenu").transform.localPosition);
             Look.Clean();
         }
     }
