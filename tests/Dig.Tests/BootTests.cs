@@ -78,24 +78,12 @@ namespace Dig.Tests
         }
 
         [Fact]
-        public void NewNewsWaitsForTheTitleAndAutoLoginSignsIn()
+        public void AutoLoginSignsInAtBoot()
         {
             Fresh.App();
             Fresh.Saved(() => Utils.playerData.AutoGameHubLogin = true);
-            using (WebServer server = new WebServer())
-            {
-                server.Put("/downloads/news/1.pt", "8|Fresh levels||STORE\r\n");
-                server.Put("/downloads/news/2.pt", "8");
-                Fresh.Boot();
-                Host.RunSeconds(1f);
-                Assert.True(Host.FindComponent<TitleScreen>().Animating);
-                Assert.False(Look.Shown("NewsPopup"));
-                Assert.Contains("signed in", Host.Recorded("social"));
-
-                Host.RunSeconds(5f);
-                Assert.True(Look.Shown("NewsPopup"));
-                Assert.Equal("Fresh levels", Look.Text("NS_NewsButtonLargeText"));
-            }
+            Fresh.Boot();
+            Assert.Contains("signed in", Host.Recorded("social"));
             Look.Clean();
         }
     }

@@ -1,4 +1,3 @@
-using UnityEngine;
 using Xunit;
 using StandIn;
 using Dig.Common;
@@ -98,8 +97,7 @@ namespace Dig.Tests
             Assert.Equal("Ice Castle", Look.Text("BuildTitle"));
             Assert.True(Look.Shown("NewItemBadge"));
 
-            Host.PressKey(KeyCode.Escape);
-            Host.RunSeconds(0.5f);
+            Look.Back();
             Assert.False(Look.Shown("BuildPopup"));
             Assert.False(Look.Shown("BuildAlert"));
             Assert.True(Utils.playerSave.SeenBuildIceCastle);

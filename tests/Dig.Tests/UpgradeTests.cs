@@ -1,4 +1,3 @@
-using UnityEngine;
 using Xunit;
 using StandIn;
 using Dig.Common;
@@ -8,12 +7,6 @@ namespace Dig.Tests
     /// <summary>Job 13: the upgrade alert and hint and the upgrade screen; help and info open and close in BackButtonTests.</summary>
     public class UpgradeTests
     {
-        private static void Back()
-        {
-            Host.PressKey(KeyCode.Escape);
-            Host.RunSeconds(0.5f);
-        }
-
         [Fact]
         public void UnspentStarsRaiseTheAlertAndHintUntilSpent()
         {
@@ -60,13 +53,13 @@ namespace Dig.Tests
 
             Look.Tap("MM_Upgrades");
             Utils.playerSave.StarsSpent = 20;
-            Back();
+            Look.Back();
             Assert.False(Look.Shown("UpgradePopup"));
             Assert.Equal("You have unspent relics. Visit Upgrades to use them!", Look.Text("UpgradesAvailableText"));
 
             Look.Tap("MM_Upgrades");
             Utils.playerSave.RelicsSpent = 1;
-            Back();
+            Look.Back();
             Assert.False(Look.Shown("UpgradesAvailableMessage"));
             Assert.True(Look.Shown("UpgradeAlert"));
             Look.Clean();
