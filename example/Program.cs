@@ -16,8 +16,9 @@ namespace Dig.Example
     public static class Program
     {
         private const string Help =
-            "commands: press NAME | back | wait SECONDS | pause | resume | look | quit | help\n" +
-            "  press and back run half a second after the press, so animations and delayed saves finish";
+            "commands: press NAME | back | drag PIXELS | wait SECONDS | pause | resume | look | quit | help\n" +
+            "  press taps a button; drag moves a finger up mid-screen (negative: down) and lifts it\n" +
+            "  press, back and drag run half a second after, so animations and delayed saves finish";
 
         private sealed class Seen
         {
@@ -55,6 +56,14 @@ namespace Dig.Example
                         break;
                     case "back":
                         Host.PressKey(KeyCode.Escape);
+                        Host.RunSeconds(0.5f);
+                        break;
+                    case "drag":
+                        float pixels;
+                        if (parts.Length < 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out pixels))
+                            Console.WriteLine("  drag needs a number of pixels");
+                        else
+                            Host.Drag(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f), pixels);
                         Host.RunSeconds(0.5f);
                         break;
                     case "wait":

@@ -1,6 +1,6 @@
 // The host's side of the Unity stand-in, for the example and the tests only: register scene
-// builders, load a scene, run frames, press buttons and keys, pause and resume the application,
-// read what was recorded, and reset everything between runs.
+// builders, load a scene, run frames, tap buttons, press keys, move the pointer, pause and resume
+// the application, read what was recorded, and reset everything between runs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -100,7 +100,11 @@ namespace StandIn
             return found.Count > 0 ? found[0] : null;
         }
 
-        /// <summary>Presses the active button of that name, then runs a frame; false when no such button can be pressed.</summary>
+        /// <summary>
+        /// A tap on the active button of that name: the pointer goes down on its place in one frame and
+        /// comes up there in the next, where the press fires, as tk2d does; false when no such button
+        /// can be pressed.
+        /// </summary>
         public static bool Press(string name)
         {
             tk2dButton button = null;
@@ -112,9 +116,25 @@ namespace StandIn
                     break;
                 }
             }
-            bool pressed = button != null && button.Press();
+            if (button == null)
+            {
+                RunFrame();
+                return false;
+            }
+            Vector3 place = ScreenPoint(button.gameObject);
+            Mouse(0, true, place);
+            Input.SetMouseButton(0, false, place);
+            bool pressed = button.Press();
             RunFrame();
             return pressed;
+        }
+
+        /// <summary>Where an object is on the screen, in pixels from the bottom left: its offset from the first active camera's centre.</summary>
+        public static Vector3 ScreenPoint(GameObject gameObject)
+        {
+            tk2dCamera camera = Engine.LiveComponents<tk2dCamera>().Find(c => c.gameObject.activeInHierarchy);
+            Vector3 centre = camera != null ? camera.transform.position : Vector3.zero;
+            return gameObject.transform.position - centre + new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         }
 
         /// <summary>Holds the key down for the next frame and runs it.</summary>
@@ -129,6 +149,23 @@ namespace StandIn
         {
             Input.SetMouseButton(button, down, position);
             RunFrame();
+        }
+
+        /// <summary>The held pointer moving to a screen position, in the next frame, with no new press.</summary>
+        public static void MoveMouse(Vector3 position)
+        {
+            Input.mousePosition = position;
+            RunFrame();
+        }
+
+        /// <summary>A finger going down at a screen position, moving that many pixels up (negative: down) over a few frames while held, and lifting.</summary>
+        public static void Drag(Vector3 from, float pixels)
+        {
+            const int Steps = 5;
+            Mouse(0, true, from);
+            for (int step = 1; step <= Steps; step++)
+                MoveMouse(from + new Vector3(0f, pixels * step / Steps, 0f));
+            Mouse(0, false, from + new Vector3(0f, pixels, 0f));
         }
 
         public static void Pause()

@@ -1,7 +1,8 @@
 // Stand-in for Google Mobile Ads (an ad service, not rebuilt). Ads load on the next frame
-// (OnAdLoaded), or fail to (OnAdFailedToLoad) while the host has set StandIn.Ads.NoFill; showing
-// a loaded rewarded video raises opening, started, rewarded and closed; banners record Show, Hide
-// and Destroy and report a smart banner's height for the screen.
+// (OnAdLoaded), or fail to (OnAdFailedToLoad) while StandIn.Ads.NoFill is set, as the setting
+// GOOGLE_ADS_NO_FILL=1 starts it; showing a loaded rewarded video raises opening, started,
+// rewarded and closed; banners record Show, Hide and Destroy and report a smart banner's height
+// for the screen.
 using System;
 using UnityEngine;
 
@@ -159,13 +160,22 @@ namespace StandIn
     /// <summary>The ad network's side of the stand-in.</summary>
     public static class Ads
     {
+        public const string NoFillSetting = "GOOGLE_ADS_NO_FILL";
+
         static Ads()
         {
-            UnityEngine.Engine.Resetting += () => NoFill = false;
+            FromSetting();
+            UnityEngine.Engine.Resetting += FromSetting;
         }
 
         /// <summary>While set, every ad request fails to load.</summary>
         public static bool NoFill { get; set; }
+
+        /// <summary>A host reset keeps what the setting says.</summary>
+        private static void FromSetting()
+        {
+            NoFill = Environment.GetEnvironmentVariable(NoFillSetting) == "1";
+        }
 
         /// <summary>An ad request answers on the next frame: loaded, or failed while NoFill is set.</summary>
         internal static void Load(string what, Action loaded, Action<AdFailedToLoadEventArgs> failed)

@@ -39,6 +39,36 @@ namespace Dig.Tests
             Look.Clean();
         }
 
+        /// <summary>Inside the camera's view, which the menu's camera centres on the origin.</summary>
+        private static bool OnScreen(int index)
+        {
+            return Mathf.Abs(Host.Find("AchievementCard_" + index).transform.position.y) <= Utils.AdjustedScreenHeight / 2;
+        }
+
+        [Fact]
+        public void DraggingScrollsTheListUpToItsLastCardAndReopeningStartsAtTheTop()
+        {
+            Fresh.App();
+            Ui.ToLevelSelect();
+            Look.Tap("MM_Achievements");
+            Vector3 middle = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            Assert.True(OnScreen(4));
+            Assert.False(OnScreen(5));
+            Host.Drag(middle, 400);
+            Assert.True(OnScreen(5));
+
+            Host.Drag(middle, 100000);
+            Transform scroll = Host.Find("AchievementsScroll").transform;
+            Assert.Equal(Utils.AchievementList.Count * 110f - 325f, scroll.localPosition.y);
+            Assert.True(OnScreen(46));
+
+            Look.Tap("Achievements_Close");
+            Look.Tap("MM_Achievements");
+            Assert.Equal(0f, scroll.localPosition.y);
+            Assert.False(OnScreen(5));
+            Look.Clean();
+        }
+
         [Fact]
         public void UnlocksPopUpOneAfterAnotherAndOnlyOnce()
         {

@@ -62,12 +62,12 @@ namespace Dig.Tests
             Assert.True(Look.Shown("Banner_02"));
             Assert.Equal(loads + 1, Host.Recorded("ads").FindAll(e => e.StartsWith("load banner")).Count);
 
-            Host.Mouse(0, true, new Vector3(300, 40, 0));
-            Host.Mouse(0, true, new Vector3(300, 140, 0));
+            // A finger dragged up over the banner and lifted there is no tap.
+            Vector3 banner = Host.ScreenPoint(Host.Find("Banner_02"));
+            Host.Mouse(0, true, banner - new Vector3(0, 100, 0));
+            Host.MoveMouse(banner);
             Assert.True(Host.Press("Banner_02"));
             Assert.Empty(Host.Recorded("url"));
-            Host.Mouse(0, false, new Vector3(300, 140, 0));
-            Host.Mouse(0, true, new Vector3(300, 40, 0));
             Assert.True(Host.Press("Banner_02"));
             Assert.Equal("https://www.facebook.com/ExampleStudio", Assert.Single(Host.Recorded("url")));
             Look.Clean();

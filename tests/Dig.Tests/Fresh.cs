@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -22,6 +23,20 @@ namespace Dig.Tests
     /// </summary>
     public static class Fresh
     {
+        /// <summary>The game's types whose static state a launch makes anew.</summary>
+        private static readonly Type[] Relaunched = { typeof(Utils), typeof(AdManager), typeof(IAPManager) };
+
+        /// <summary>
+        /// The runtime runs a static constructor at the first touch, and Utils' loads and saves a game;
+        /// that run goes to a scratch prefs file, so the first test's launch is a first launch too.
+        /// </summary>
+        static Fresh()
+        {
+            Environment.SetEnvironmentVariable("OBSCURED_PREFS_FILE", Path.Combine(Path.GetTempPath(), "dig-tests", Guid.NewGuid().ToString("N"), "prefs.json"));
+            foreach (Type type in Relaunched)
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+        }
+
         public static string PrefsFile { get; private set; }
 
         /// <summary>A new install, or one whose prefs file holds the given JSON.</summary>
@@ -34,10 +49,12 @@ namespace Dig.Tests
             Environment.SetEnvironmentVariable("OBSCURED_PREFS_FILE", PrefsFile);
             // A phone set to English, whatever this machine's language.
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");
+            // An ad network that fills, whatever this machine's settings say.
+            Environment.SetEnvironmentVariable(Ads.NoFillSetting, null);
             WebServer.PointAtNothing();
             Host.Echo = null;
             Host.Reset();
-            foreach (Type type in new[] { typeof(Utils), typeof(AdManager), typeof(IAPManager) })
+            foreach (Type type in Relaunched)
                 Relaunch(type);
             Scenes.Register();
         }
@@ -47,7 +64,7 @@ namespace Dig.Tests
         {
             string prefs = PrefsFile;
             Host.Reset();
-            foreach (Type type in new[] { typeof(Utils), typeof(AdManager), typeof(IAPManager) })
+            foreach (Type type in Relaunched)
                 Relaunch(type);
             Scenes.Register();
             PrefsFile = prefs;
