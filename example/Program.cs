@@ -59,16 +59,14 @@ namespace Dig.Example
                         Host.RunSeconds(0.5f);
                         break;
                     case "drag":
-                        float pixels;
-                        if (parts.Length < 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out pixels))
+                        if (!Number(parts, out float pixels))
                             Console.WriteLine("  drag needs a number of pixels");
                         else
                             Host.Drag(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f), pixels);
                         Host.RunSeconds(0.5f);
                         break;
                     case "wait":
-                        float seconds;
-                        if (parts.Length < 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                        if (!Number(parts, out float seconds))
                             Console.WriteLine("  wait needs a number of seconds");
                         else
                             Host.RunSeconds(seconds);
@@ -96,6 +94,13 @@ namespace Dig.Example
                 Report(before, ref mark);
             }
             return 0;
+        }
+
+        /// <summary>The command's argument as a number.</summary>
+        private static bool Number(string[] parts, out float value)
+        {
+            value = 0f;
+            return parts.Length == 2 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
         }
 
         /// <summary>The quit command, and the game's own Application.Quit, end the program.</summary>
