@@ -173,7 +173,10 @@ namespace Dig
                 BarsTransform.localPosition = -startPosition;
 
                 counter = 0f;
-                Utils.gameAudioManager.PlayGameSound(GameAudioManager.GameSoundEffect.WaveTextWhoosh);
+                if (playStartSound)
+                {
+                    Utils.gameAudioManager.PlayGameSound(GameAudioManager.GameSoundEffect.WaveTextWhoosh);
+                }
             }
         }
     }

@@ -105,7 +105,7 @@ namespace Dig
 			// jeweller counters.
 			if (Utils.TestMode && Utils.TestMode_ForceShowVideoAds) currentTip = GameOverTipType.VideoAd;
 			
-			// History grows by one per call. GetNextTipType reads its last three entries.
+			// History grows by one per call. GetNextTipType reads its last two entries.
 			Utils.LastGameOverTipsShown.Add(currentTip);
 			Utils.WatchedLastVideoAd = false;
 			
@@ -194,7 +194,6 @@ namespace Dig
 			//Video Ad
 			GameOverTipType lastShown = (Utils.LastGameOverTipsShown.Count >= 1) ? Utils.LastGameOverTipsShown[Utils.LastGameOverTipsShown.Count - 1] : GameOverTipType.None;
 			GameOverTipType previousShown = (Utils.LastGameOverTipsShown.Count >= 2) ? Utils.LastGameOverTipsShown[Utils.LastGameOverTipsShown.Count - 2] : GameOverTipType.None;
-			GameOverTipType oldestShown = (Utils.LastGameOverTipsShown.Count >= 3) ? Utils.LastGameOverTipsShown[Utils.LastGameOverTipsShown.Count - 3] : GameOverTipType.None;
 			// An ad is offered only 45 s or more after the last ad finished, and only when one is
 			// ready.
 			if (Utils.playerData.OfferVideoAds 
@@ -202,7 +201,7 @@ namespace Dig
 				&& Utils.adManager.IsRewardedVideoReady())
 			{
 				//Never show video ad 3 times in a row.
-				if (lastShown != GameOverTipType.VideoAd || previousShown != GameOverTipType.VideoAd || oldestShown != GameOverTipType.VideoAd ||
+				if (lastShown != GameOverTipType.VideoAd || previousShown != GameOverTipType.VideoAd ||
 					(lastShown == GameOverTipType.VideoAd && Utils.WatchedLastVideoAd))
 				{
 					return GameOverTipType.VideoAd;

@@ -1318,9 +1318,12 @@ namespace Dig
                     // Shown only while under the allowed consecutive watches and past the
                     // cooldown. VideoAdOffersCount is counted only when the button is currently
                     // hidden. With AllowedConsectutiveWatches at 0 this check never passes.
-                    if (Dig.Common.Utils.VideoOffer_ConsectutiveWatches < Dig.Common.Utils.VideoOffer_AllowedConsectutiveWatches && Dig.Common.Utils.VideoOffer_EndCooldownTime < DateTime.Now && VideoOfferButton.activeSelf == false)
+                    if (Dig.Common.Utils.VideoOffer_ConsectutiveWatches < Dig.Common.Utils.VideoOffer_AllowedConsectutiveWatches && Dig.Common.Utils.VideoOffer_EndCooldownTime < DateTime.Now)
                     {
-                        Dig.Common.Utils.playerData.VideoAdOffersCount++;
+                        if (VideoOfferButton.activeSelf == false)
+                        {
+                            Dig.Common.Utils.playerData.VideoAdOffersCount++;
+                        }
                         showVideoOfferButton = true;
                     }
                 }
@@ -1338,17 +1341,12 @@ namespace Dig
         bool CloseUnlockScreen()
         {
             // Returns whether a back press was used. Each close clears only the first set flag, in
-            // the order Survival, chapters 2–5, reminder. Chapter and survival closes slide to the
-            // matching page.
+            // the order CheckForUnlockScreenPopup shows them: chapters 2–5, Survival, reminder.
+            // Chapter and survival closes slide to the matching page.
             if (UnlockScreen.IsActive())
             {
                 UnlockScreen.Hide(true);
-                if (Dig.Common.Utils.UnlockSurvival)
-                {					
-                    Dig.Common.Utils.UnlockSurvival = false;
-                    NavigateLevelSelect(0, false, true);
-                }
-                else if (Dig.Common.Utils.UnlockChapter2)
+                if (Dig.Common.Utils.UnlockChapter2)
                 {									
                     Dig.Common.Utils.UnlockChapter2 = false;
                     NavigateLevelSelect(2, false, true);
@@ -1367,6 +1365,11 @@ namespace Dig
                 {					
                     Dig.Common.Utils.UnlockChapter5 = false;
                     NavigateLevelSelect(5, false, true);
+                }
+                else if (Dig.Common.Utils.UnlockSurvival)
+                {					
+                    Dig.Common.Utils.UnlockSurvival = false;
+                    NavigateLevelSelect(0, false, true);
                 }
                 else if (Dig.Common.Utils.UnlockSurvivalReminder)
                 {

@@ -631,7 +631,7 @@ namespace Dig
 		/// </summary>
 		public void HandleUnhandledPurchases()
 		{
-			if (Utils.playerData.IAPQueue != null || Utils.playerData.IAPQueue != string.Empty)
+			if (Utils.playerData.IAPQueue != null && Utils.playerData.IAPQueue != string.Empty)
 			{
 				try
 				{

@@ -155,7 +155,11 @@ namespace Dig.Common
             if (Utils.ShowAds == true)
             {
                 // Smart banner anchored at the bottom. Its height is worked out in
-                // BannerAdReceived once it loads.
+                // BannerAdReceived once it loads. A banner from an earlier request is destroyed first.
+                if (bannerView != null)
+                {
+                    bannerView.Destroy();
+                }
                 bannerView = new BannerView(bannerAdUnitID, AdSize.SmartBanner, AdPosition.Bottom);
 
                 bannerView.OnAdLoaded += HandleOnAdLoaded;
@@ -215,7 +219,7 @@ namespace Dig.Common
         {
             Debug.Log("ShowOrHideAdBanner");
 
-            // Any exception here is swallowed, and ShowBannerAdsChanged is then skipped.
+            // An exception here is logged, and ShowBannerAdsChanged is still raised.
             try
             {
                 if (Utils.ShowAds == true)
@@ -226,14 +230,15 @@ namespace Dig.Common
                 {
                     DestroyBanner();
                 }
-
-                if (ShowBannerAdsChanged != null)
-                {
-                    ShowBannerAdsChanged(Utils.ShowAds);
-                }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Debug.LogException(e);
+            }
+
+            if (ShowBannerAdsChanged != null)
+            {
+                ShowBannerAdsChanged(Utils.ShowAds);
             }
         }
 
@@ -300,13 +305,13 @@ namespace Dig.Common
 
                         float dpiHeight = iOSHeight * (Screen.dpi / 160f);
 
-                        systemUIHeight = Mathf.Max(dpiHeight, systemUIHeight);
-
                         if (Utils.playerData.LoggedCalculatedAdHeight == false && dpiHeight - 10f > systemUIHeight)
                         {
                             Utils.LogEvent("Using Calculated Ad Height", "Model", SystemInfo.deviceModel);
                             Utils.playerData.LoggedCalculatedAdHeight = true;
                         }
+
+                        systemUIHeight = Mathf.Max(dpiHeight, systemUIHeight);
                     }
                     else
                     {

@@ -1007,7 +1007,7 @@ namespace Dig.Common
 		// Pad out a number - because .Net cannot be trusted to store 0.50 as "0.5" but 0.34 as "0.34000001"
 		public static string ZeroPadNumber(double d, int decimals)
 		{
-			string zeroPadded = Math.Round(d, decimals).ToString();
+			string zeroPadded = Math.Round(d, decimals).ToString(System.Globalization.CultureInfo.InvariantCulture);
 
 			if (decimals > 0)
 			{

@@ -23,6 +23,9 @@ namespace Dig.Tests
             Assert.Contains("banner shown", Host.Recorded("ads"));
             Assert.True(Look.Shown("Banner_Blank"));
             Assert.False(Look.Shown("Banner_01"));
+            // Asked again while ads are on, it destroys the banner it showed before.
+            Utils.adManager.ShowOrHideAdBanner();
+            Assert.Equal("banner destroyed", Host.Recorded("ads")[^2]);
 
             Look.Tap("TS_StartButton");
             Assert.Equal(new Vector2(0, AdManager.BannerAdHeight), NavOffset());

@@ -92,7 +92,7 @@ namespace Dig.Tests
         }
 
         [Fact]
-        public void AReadyVideoIsOfferedAfterItsCooldownButNotAFourthTimeUnwatched()
+        public void AReadyVideoIsOfferedAfterItsCooldownButNotAThirdTimeUnwatched()
         {
             Fresh.App();
             GameOverTip tip = GameOver();
@@ -102,12 +102,11 @@ namespace Dig.Tests
             Assert.Equal(new[] { Tip.Survival, Tip.Diamonds }, new[] { Tips(tip, 1, 3, true)[0], Tips(tip, 1, 3, false)[0] });
 
             Utils.TimeLastVideoAdFinished = Time.realtimeSinceStartup - 45.5f;
-            Assert.Equal(new[] { Tip.VideoAd, Tip.VideoAd, Tip.VideoAd, Tip.Survival }, Tips(tip, 4, 3, true));
+            Assert.Equal(new[] { Tip.VideoAd, Tip.VideoAd, Tip.Survival, Tip.VideoAd }, Tips(tip, 4, 3, true));
             tip.ShowTip(3, true);
             Assert.Equal((true, "Tip_VideoAd", "Watch"), (Utils.gameState.OfferingVideoAd, tip.TipButton.name, Shown(tip.TipButtonLabel)));
             Assert.Equal("Watch a short video to earn 50 free diamonds!", Shown(tip.TipAdBody));
 
-            Tips(tip, 2, 3, true);
             Utils.WatchedLastVideoAd = true;
             Utils.playerData.VideoAdWatchedFor100 = true;
             Assert.Equal(Tip.VideoAd, Tips(tip, 1, 3, true)[0]);

@@ -82,6 +82,12 @@ namespace Dig.Tests
                     Utils.playerSave.LevelData[level].Stars = 1;
             });
             Assert.True(Look.Shown("VideoOfferButton"));
+            // Offers worked out again, back at the title and Start once more: the offer stays, counted once.
+            int offers = Utils.playerData.VideoAdOffersCount;
+            Look.Back();
+            Look.Tap("TS_StartButton");
+            Assert.True(Look.Shown("VideoOfferButton"));
+            Assert.Equal(offers, Utils.playerData.VideoAdOffersCount);
             Look.Tap("VideoOfferButton");
             Assert.Equal("+50 Diamonds", Look.Text("SuccessGeneralDesc"));
             Assert.Equal("Success!", Look.Text("SuccessGeneralTitle"));
