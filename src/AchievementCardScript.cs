@@ -92,7 +92,7 @@ namespace Dig
             // The border is created once and reused on later calls.
             if (bottomBorder == null)
             {
-                bottomBorder = (GameObject)Instantiate(Prefab_BottomBorder);
+                bottomBorder = Instantiate(Prefab_BottomBorder);
                 bottomBorder.gameObject.transform.parent = transform;
                 bottomBorder.gameObject.transform.localPosition = Vector3.zero;
             }

@@ -27,7 +27,7 @@ namespace Dig
 			var y = 0.0f;
 			for (int i = 0; i < Utils.AchievementList.Count; ++i)
 			{
-				var card = GameObject.Instantiate(Prefab_AchievementCard) as GameObject;
+				var card = GameObject.Instantiate(Prefab_AchievementCard);
 				card.transform.parent = AchievementCardParent;
 				card.name = "AchievementCard_" + i.ToString();
 				AchievementCards.Add(card.GetComponent<AchievementCardScript>());

@@ -22,11 +22,11 @@ public class BossTileScript : MonoBehaviour
 	{
 		get
 		{
-			return ((Component)this).transform.localPosition;
+			return transform.localPosition;
 		}
 		set
 		{
-			((Component)this).transform.localPosition = value;
+			transform.localPosition = value;
 		}
 	}
 
@@ -40,7 +40,7 @@ public class BossTileScript : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		((Component)DugSprite).gameObject.SetActive(false);
+		DugSprite.gameObject.SetActive(false);
 	}
 
 	private void Update()
@@ -71,7 +71,7 @@ public class BossTileScript : MonoBehaviour
 
 	private void SetRoofSprite(string name, int y)
 	{
-		((Component)((Component)this).transform.Find(name)).GetComponent<tk2dSprite>().SetSprite("Dirt_Cavern-Dirt-Top-" + LorD(y));
+		transform.Find(name).GetComponent<tk2dSprite>().SetSprite("Dirt_Cavern-Dirt-Top-" + LorD(y));
 	}
 
 	private string LorD(int y)
@@ -89,18 +89,18 @@ public class BossTileScript : MonoBehaviour
 	{
 		if (dug)
 		{
-			((Component)DugSprite).transform.localPosition = new Vector3(xPosition, ((Component)DugSprite).transform.localPosition.y, ((Component)DugSprite).transform.localPosition.z);
-			((Component)DugSprite).gameObject.SetActive(true);
+			DugSprite.transform.localPosition = new Vector3(xPosition, DugSprite.transform.localPosition.y, DugSprite.transform.localPosition.z);
+			DugSprite.gameObject.SetActive(true);
 			// xColumn must index into Roof, or this throws before the fog stops.
 			Roof[xColumn].SetActive(false);
-			((Component)((Component)this).transform.Find("BossFogLeft")).GetComponent<ParticleSystem>().Stop();
-			((Component)((Component)this).transform.Find("BossFogRight")).GetComponent<ParticleSystem>().Stop();
-			((Component)((Component)this).transform.Find("BossFogLeft")).gameObject.SetActive(false);
-			((Component)((Component)this).transform.Find("BossFogRight")).gameObject.SetActive(false);
+			transform.Find("BossFogLeft").GetComponent<ParticleSystem>().Stop();
+			transform.Find("BossFogRight").GetComponent<ParticleSystem>().Stop();
+			transform.Find("BossFogLeft").gameObject.SetActive(false);
+			transform.Find("BossFogRight").gameObject.SetActive(false);
 		}
 		else
 		{
-			((Component)DugSprite).gameObject.SetActive(false);
+			DugSprite.gameObject.SetActive(false);
 		}
 	}
 }

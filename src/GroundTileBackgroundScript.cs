@@ -28,7 +28,7 @@ namespace Dig
 		{
 			// Adds a new child on every call. z is y * -0.0001, so y = 50 gives z = -0.005, and
 			// each larger y gets a smaller z.
-			tk2dSprite sprite = ((GameObject)Instantiate(Prefab_DirtUnderlaySprite)).GetComponent<tk2dSprite>();
+			tk2dSprite sprite = Instantiate(Prefab_DirtUnderlaySprite).GetComponent<tk2dSprite>();
 			sprite.transform.parent = gameObject.transform;
 			sprite.transform.localPosition = new Vector3(0, 0, y * -0.0001f);
 			sprite.SetSprite("Dirt_Stone-BG-01");

@@ -45,7 +45,7 @@ namespace Dig.Tests
                 right = TileWithTower(ground, 100f, false);
             });
             TowerScript tower = left.Tower;
-            BossProjectile projectile = ((GameObject)Object.Instantiate(prefab)).GetComponent<BossProjectile>();
+            BossProjectile projectile = Object.Instantiate(prefab).GetComponent<BossProjectile>();
 
             projectile.Activate(left, ground.transform, game, true);
             Assert.Equal(new Vector3(550f, 350f, -1f), projectile.transform.localPosition);
@@ -65,7 +65,7 @@ namespace Dig.Tests
             Host.RunSeconds(0.6f);
             Assert.DoesNotContain(flown, Host.Objects());
 
-            BossProjectile second = ((GameObject)Object.Instantiate(prefab)).GetComponent<BossProjectile>();
+            BossProjectile second = Object.Instantiate(prefab).GetComponent<BossProjectile>();
             second.Activate(right, ground.transform, game, false);
             Assert.Equal(new Vector3(-550f, 350f, -1f), second.transform.localPosition);
             Assert.Equal((90f, "Effects_Boss_Destroyer_Projectile"), (second.ProjectileSprite.transform.localEulerAngles.z, second.ProjectileSprite.spriteName));
