@@ -295,8 +295,6 @@ namespace Dig
 
 		void ShowPage(int newIndex)
 		{
-			var removeAdsFlag = true;
-
 			// Wraps both ways: -1 becomes 5, and 6 becomes 0.
 			if(newIndex < 0)
 			{
@@ -341,7 +339,7 @@ namespace Dig
 				case 1:
 				{
 					// Dwarf Castle
-					RemoveAdsBadge.SetActive(Utils.ShowAds == removeAdsFlag);
+					RemoveAdsBadge.SetActive(Utils.ShowAds);
 					TowerCount.gameObject.SetActive(true);
 					TowerCount.text = I2.Loc.LocalizationManager.GetTermTranslation("Label/CastleTowerCount").Replace("[X]", "8");
 					ShowInGameCheckBox.SetActive(false);
@@ -370,7 +368,7 @@ namespace Dig
 				case 2:
 				{
 					// Dark Castle
-					RemoveAdsBadge.SetActive(Utils.ShowAds == removeAdsFlag);
+					RemoveAdsBadge.SetActive(Utils.ShowAds);
 					TowerCount.gameObject.SetActive(true);
 					TowerCount.text = I2.Loc.LocalizationManager.GetTermTranslation("Label/CastleTowerCount").Replace("[X]", "7");
 					ShowInGameCheckBox.SetActive(false);
@@ -399,7 +397,7 @@ namespace Dig
 				case 3:
 				{
 					// Ice Castle
-					RemoveAdsBadge.SetActive(Utils.ShowAds == removeAdsFlag);
+					RemoveAdsBadge.SetActive(Utils.ShowAds);
 					TowerCount.gameObject.SetActive(true);
 					TowerCount.text = I2.Loc.LocalizationManager.GetTermTranslation("Label/CastleTowerCount").Replace("[X]", "7");
 					ShowInGameCheckBox.SetActive(false);
@@ -435,7 +433,7 @@ namespace Dig
 				case 4:
 				{
 					// Jeweller
-					RemoveAdsBadge.SetActive(Utils.ShowAds == removeAdsFlag);
+					RemoveAdsBadge.SetActive(Utils.ShowAds);
 					TowerCount.gameObject.SetActive(false);
 					// The in-game toggle appears only once the jeweller is owned.
 					ShowInGameCheckBox.SetActive(Utils.HasJeweller);

@@ -990,8 +990,7 @@ namespace Dig
                         if (y == 5 && x == 0) { continue; }
 
                         // create level button							
-                        GameObject tempLevelButtonObject = Instantiate(Prefab_LevelButton);
-                        LevelButton levelButton = tempLevelButtonObject.GetComponent<LevelButton>();
+                        LevelButton levelButton = Instantiate(Prefab_LevelButton).GetComponent<LevelButton>();
                         levelButton.transform.parent = LevelPages[y].transform;
                         // Columns are 140 apart and rows 120 apart, with the middle column at x =
                         // 0. Example: level 16 is page 2, row 0, column -1, giving (-140, 0).

@@ -62,12 +62,10 @@ namespace Dig.Tests
         /// <summary>The same install started again: the prefs file is kept, everything else is new.</summary>
         public static void Restart()
         {
-            string prefs = PrefsFile;
             Host.Reset();
             foreach (Type type in Relaunched)
                 Relaunch(type);
             Scenes.Register();
-            PrefsFile = prefs;
         }
 
         /// <summary>Loads the splash and runs until the menu scene is up, the title still animating.</summary>
