@@ -193,7 +193,7 @@ namespace Dig.Common
 
 		private static float[] FireCooldowns = new float[] { 0, 0.57f, 0.54f, 0.5f };
 		private static float[] RapidCooldowns = new float[] { 0, 0.375f, 0.33375f, 0.3f };
-		private static float[] SplashCooldowns = new float[] { 0, 3.75f, 3.75f, 3.75f };
+		private static float[] FireBombCooldowns = new float[] { 0, 3.75f, 3.75f, 3.75f };
 
 		private static float[] LightningCooldowns = new float[] { 0, 1.5f, 1.5f, 1.5f };
 		private static float[] BranchingCooldowns = new float[] { 0, 2.25f, 2.25f, 2.25f };
@@ -209,7 +209,7 @@ namespace Dig.Common
 
 		private static float[] FireRanges = new float[] { 0, 135, 140, 145 };
 		private static float[] RapidRanges = new float[] { 0, 155, 160, 165 };
-		private static float[] SplashRanges = new float[] { 0, 165, 175, 185 };
+		private static float[] FireBombRanges = new float[] { 0, 165, 175, 185 };
 
 		private static float[] LightningRanges = new float[] { 0, 150, 160, 170 };
 		private static float[] BranchingRanges = new float[] { 0, 180, 185, 190 };
@@ -225,7 +225,7 @@ namespace Dig.Common
 
 		private static float[] FireSpeeds = new float[] { 0, 290, 290, 290 };
 		private static float[] RapidSpeeds = new float[] { 0, 330, 330, 330 };
-		private static float[] SplashSpeeds = new float[] { 0, 330, 330, 330 };
+		private static float[] FireBombSpeeds = new float[] { 0, 330, 330, 330 };
 
 		private static float[] EarthSpeeds = new float[] { 0, 400, 400, 400 };
 		private static float[] SpreadSpeeds = new float[] { 0, 400, 400, 400 };
@@ -600,25 +600,25 @@ namespace Dig.Common
 				}
 
 				playerData.DefaultLanguage = I2.Loc.LocalizationManager.CurrentLanguage;
-				Dictionary<string, string> parameters1 = new Dictionary<string, string>();
-				parameters1.Add("Screen Width", GetPixelWidthString(ScreenWidth));
-				parameters1.Add("Device Language", Application.systemLanguage.ToString());
-				parameters1.Add("Graphics Memory", GetGraphicsRAMString(SystemInfo.graphicsMemorySize));
-				parameters1.Add("System Memory", GetSystemRAMString(SystemInfo.systemMemorySize));
-				parameters1.Add("Platform", GetPlatform());
+				Dictionary<string, string> installDetails = new Dictionary<string, string>();
+				installDetails.Add("Screen Width", GetPixelWidthString(ScreenWidth));
+				installDetails.Add("Device Language", Application.systemLanguage.ToString());
+				installDetails.Add("Graphics Memory", GetGraphicsRAMString(SystemInfo.graphicsMemorySize));
+				installDetails.Add("System Memory", GetSystemRAMString(SystemInfo.systemMemorySize));
+				installDetails.Add("Platform", GetPlatform());
 
-				Utils.LogEvent("Install Details", parameters1, true, true);
+				Utils.LogEvent("Install Details", installDetails, true, true);
 
 
-				Dictionary<string, string> parameters2 = new Dictionary<string, string>();
-				parameters2.Add("Screen Resolution", ScreenWidth.ToString() + "x" + ScreenHeight.ToString());
-				parameters2.Add("Device Model", SystemInfo.deviceModel);
-				parameters2.Add("Device Language", Application.systemLanguage.ToString());
-				parameters2.Add("Graphics Memory", SystemInfo.graphicsMemorySize.ToString());
-				parameters2.Add("System Memory", SystemInfo.systemMemorySize.ToString());
-				parameters2.Add("Operating System", SystemInfo.operatingSystem);
+				Dictionary<string, string> installDetailsExtra = new Dictionary<string, string>();
+				installDetailsExtra.Add("Screen Resolution", ScreenWidth.ToString() + "x" + ScreenHeight.ToString());
+				installDetailsExtra.Add("Device Model", SystemInfo.deviceModel);
+				installDetailsExtra.Add("Device Language", Application.systemLanguage.ToString());
+				installDetailsExtra.Add("Graphics Memory", SystemInfo.graphicsMemorySize.ToString());
+				installDetailsExtra.Add("System Memory", SystemInfo.systemMemorySize.ToString());
+				installDetailsExtra.Add("Operating System", SystemInfo.operatingSystem);
 
-				Utils.LogEvent("Install Details Extra", parameters2, false, true);
+				Utils.LogEvent("Install Details Extra", installDetailsExtra, false, true);
 			}
 		}
 
@@ -804,7 +804,7 @@ namespace Dig.Common
 				case Utils.TowerType.Rapid:
 					return RapidRanges[level] * (1f + playerSave.GetFireRangeModifier());
 				case Utils.TowerType.FireBomb:
-					return SplashRanges[level] * (1f + playerSave.GetFireRangeModifier());
+					return FireBombRanges[level] * (1f + playerSave.GetFireRangeModifier());
 
 				case Utils.TowerType.Lightning:
 					return LightningRanges[level] * (1f + playerSave.GetLightningRangeModifier());
@@ -842,7 +842,7 @@ namespace Dig.Common
 				case Utils.TowerType.Rapid:
 					return RapidCooldowns[level] * (playerSave.HasAdvancedUpgrade(Utils.TowerType.Rapid) ? 0.88f : 1f);
 				case Utils.TowerType.FireBomb:
-					return SplashCooldowns[level];
+					return FireBombCooldowns[level];
 
 				case Utils.TowerType.Lightning:
 					return LightningCooldowns[level];
@@ -880,7 +880,7 @@ namespace Dig.Common
 				case Utils.TowerType.Rapid:
 					return RapidSpeeds[level];
 				case Utils.TowerType.FireBomb:
-					return SplashSpeeds[level];
+					return FireBombSpeeds[level];
 
 				case Utils.TowerType.Earth:
 					return EarthSpeeds[level];
@@ -1122,11 +1122,11 @@ namespace Dig.Common
 				return false;
             }
 
-			double currentLevel;
-			double nextLevel;
-			GetXPValues(type, level, currentXP, out currentLevel, out nextLevel);
+			double adjustedXP;
+			double requiredXP;
+			GetXPValues(type, level, currentXP, out adjustedXP, out requiredXP);
 
-			if (currentLevel >= nextLevel)
+			if (adjustedXP >= requiredXP)
 				return true;
 
 			return false;
@@ -1217,20 +1217,20 @@ namespace Dig.Common
 					if (parameters == null)
 					{
 						// We has to pass something, so passed BLANKSs
-						Dictionary<string, object> parameters2 = new Dictionary<string, object>();
-						parameters2.Add("BLANK", "0");
+						Dictionary<string, object> analyticsParameters = new Dictionary<string, object>();
+						analyticsParameters.Add("BLANK", "0");
 
-						UnityEngine.Analytics.Analytics.CustomEvent(eventName, parameters2);
+						UnityEngine.Analytics.Analytics.CustomEvent(eventName, analyticsParameters);
 					}
 					else
 					{
-						Dictionary<string, object> parameters2 = new Dictionary<string, object>();
+						Dictionary<string, object> analyticsParameters = new Dictionary<string, object>();
 						foreach (KeyValuePair<string, string> pair in parameters)
 						{
-							parameters2.Add(pair.Key, pair.Value);
+							analyticsParameters.Add(pair.Key, pair.Value);
 						}
 
-						UnityEngine.Analytics.Analytics.CustomEvent(eventName, parameters2);
+						UnityEngine.Analytics.Analytics.CustomEvent(eventName, analyticsParameters);
 					}
 				}
 				catch (Exception)
