@@ -64,12 +64,12 @@ namespace Dig
 			// These are static events. Both are removed in OnDestroy so a destroyed screen is not
 			// refreshed.
 			Utils.HasJewellerChanged += Utils_HasJewellerChanged;
-			AdManager.ShowBannerAdsChanged += Utils_ShowAdsChanged;
+			AdManager.ShowBannerAdsChanged += HandleShowAdsChanged;
 		}
 
 		void OnDestroy ()
 		{
-			AdManager.ShowBannerAdsChanged -= Utils_ShowAdsChanged;
+			AdManager.ShowBannerAdsChanged -= HandleShowAdsChanged;
 			Utils.HasJewellerChanged -= Utils_HasJewellerChanged;
 
 			Utils.shopScreen.IAPHandled -= new ShopScreen.IAPHandledEventHandler (shopScreen_IAPHandled);
@@ -586,7 +586,7 @@ namespace Dig
 			BuyButtonLabelBackup.gameObject.SetActive(false);
 		}
 
-		void Utils_ShowAdsChanged (bool showAds)
+		void HandleShowAdsChanged (bool showAds)
 		{
 			Refresh(true, false);
 		}

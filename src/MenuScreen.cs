@@ -980,22 +980,22 @@ namespace Dig
 
             bool nextLevelFound = false;
             int levelNumber = 1;
-            for (int y = 1; y <= 5; y++)
+            for (int page = 1; page <= 5; page++)
             {
-                for (int x = 0; x < 5; x++)
+                for (int row = 0; row < 5; row++)
                 {
-                    for (int z = -1; z <= 1; z++)
+                    for (int column = -1; column <= 1; column++)
                     {
 
-                        if (y == 5 && x == 0) { continue; }
+                        if (page == 5 && row == 0) { continue; }
 
                         // create level button							
                         LevelButton levelButton = Instantiate(Prefab_LevelButton).GetComponent<LevelButton>();
-                        levelButton.transform.parent = LevelPages[y].transform;
+                        levelButton.transform.parent = LevelPages[page].transform;
                         // Columns are 140 apart and rows 120 apart, with the middle column at x =
                         // 0. Example: level 16 is page 2, row 0, column -1, giving (-140, 0).
                         // Level 61 is page 5, row 1, column -1, giving (-140, -120).
-                        levelButton.transform.localPosition = new Vector3((z) * 140, x * -120, 0);
+                        levelButton.transform.localPosition = new Vector3((column) * 140, row * -120, 0);
                         levelButton.name = "LevelButton_" + levelNumber;
 
                         // currentLevelOriginalData is what LoadLevel stored before the level was
