@@ -6,7 +6,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 10: the achievements list and the unlock popups.</summary>
+    /// <summary>The achievements list and the unlock popups.</summary>
     public class AchievementTests
     {
         private static T Card<T>(int index, string part) where T : Component

@@ -5,7 +5,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 14: the banner and the house banner.</summary>
+    /// <summary>The banner and the house banner.</summary>
     public class AdTests
     {
         private static Vector2 NavOffset()

@@ -5,7 +5,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 5: the back button and the quit dialog.</summary>
+    /// <summary>The back button and the quit dialog.</summary>
     public class BackButtonTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 1: boot and title.</summary>
+    /// <summary>Boot and title.</summary>
     public class BootTests
     {
         [Fact]

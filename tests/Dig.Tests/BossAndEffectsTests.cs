@@ -8,7 +8,7 @@ using static Dig.Example.SceneKit;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 23: the boss projectile and tiles, the power orb, the stone background, the stars and the blur.</summary>
+    /// <summary>The boss projectile and tiles, the power orb, the stone background, the stars and the blur.</summary>
     public class BossAndEffectsTests
     {
         private static GroundTileScript TileWithTower(GameObject ground, float x, bool orb)

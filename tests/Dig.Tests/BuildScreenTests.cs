@@ -4,7 +4,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 9: the build screen.</summary>
+    /// <summary>The build screen.</summary>
     public class BuildScreenTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using static Dig.Example.SceneKit;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 22: the credits.</summary>
+    /// <summary>The credits.</summary>
     public class CreditsTests
     {
         private sealed class Credits

@@ -11,7 +11,7 @@ using Tip = Dig.GameOverTip.GameOverTipType;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 21: the game over tip and diamonds.</summary>
+    /// <summary>The game over tip and diamonds.</summary>
     public class GameOverTests
     {
         private static GameOverTip GameOver()

@@ -8,7 +8,7 @@ using Tower = Dig.Common.Utils.TowerType;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 16: the game state.</summary>
+    /// <summary>The game state.</summary>
     public class GameStateTests
     {
         [Fact]

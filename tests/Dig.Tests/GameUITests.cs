@@ -7,7 +7,7 @@ using static Dig.Example.SceneKit;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 19: the in-game resource bar.</summary>
+    /// <summary>The in-game resource bar.</summary>
     public class GameUITests
     {
         private static GameUIScript Bar()

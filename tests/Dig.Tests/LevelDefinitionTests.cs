@@ -4,7 +4,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 17: the level layout.</summary>
+    /// <summary>The level layout.</summary>
     public class LevelDefinitionTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 2: level select.</summary>
+    /// <summary>Level select.</summary>
     public class LevelSelectTests
     {
         [Fact]

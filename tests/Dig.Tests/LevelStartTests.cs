@@ -4,7 +4,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 3: starting a level or survival.</summary>
+    /// <summary>Starting a level or survival.</summary>
     public class LevelStartTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 12: the news.</summary>
+    /// <summary>The news.</summary>
     public class NewsTests
     {
         private const string Items = "/downloads/news/1.pt";

@@ -5,7 +5,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 11: the special offer and the rewarded video offer.</summary>
+    /// <summary>The special offer and the rewarded video offer.</summary>
     public class OfferTests
     {
         private static void ReturnFromALevel(bool twoDaysLater = true)

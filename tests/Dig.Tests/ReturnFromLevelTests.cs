@@ -6,7 +6,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 4: back from a level.</summary>
+    /// <summary>Back from a level.</summary>
     public class ReturnFromLevelTests
     {
         /// <summary>Comes back to the menu as the game does from a level: the persistent objects up, the results set.</summary>

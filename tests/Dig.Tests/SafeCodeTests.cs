@@ -4,7 +4,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 8: safe codes checked against the list on the server.</summary>
+    /// <summary>Safe codes checked against the list on the server.</summary>
     public class SafeCodeTests
     {
         private const string Codes = "/downloads/news/3.pt";

@@ -5,7 +5,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 15: saving and loading, and store licences.</summary>
+    /// <summary>Saving and loading, and store licences.</summary>
     public class SaveTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using I2.Loc;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 6: settings.</summary>
+    /// <summary>Settings.</summary>
     public class SettingsTests
     {
         private static void OpenFromTitle()

@@ -26,7 +26,7 @@ namespace Dig.Tests
         }
     }
 
-    /// <summary>Job 7: shop and store.</summary>
+    /// <summary>Shop and store.</summary>
     public class ShopTests
     {
         private static readonly string Diamonds1 = IAPDefinitions.GetProductID(IAPDefinitions.IAPType.Diamonds1);

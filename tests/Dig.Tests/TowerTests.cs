@@ -10,7 +10,7 @@ using Tower = Dig.Common.Utils.TowerType;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 18: tower stats and the tower card.</summary>
+    /// <summary>Tower stats and the tower card.</summary>
     public class TowerTests
     {
         private static readonly Color Normal = new Color(0.95f, 0.95f, 0.95f);

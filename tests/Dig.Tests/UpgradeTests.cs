@@ -4,7 +4,7 @@ using Dig.Common;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 13: the upgrade alert and hint and the upgrade screen; help and info open and close in BackButtonTests.</summary>
+    /// <summary>The upgrade alert and hint and the upgrade screen; help and info open and close in BackButtonTests.</summary>
     public class UpgradeTests
     {
         [Fact]
@@ -26,7 +26,7 @@ namespace Dig.Tests
             Assert.True(Look.Shown("UpgradeAlert"));
 
             Look.Tap("MM_Upgrades");
-            // The upgrade tree is not in the first commit: the stars are spent as it would spend them.
+            // UpgradeScreen has no upgrade tree here: the stars are spent as it would spend them.
             Utils.playerSave.StarsSpent = 3;
             Look.Tap("US_Close");
             Assert.False(Look.Shown("UpgradeAlert"));

@@ -7,7 +7,7 @@ using static Dig.Example.SceneKit;
 
 namespace Dig.Tests
 {
-    /// <summary>Job 20: the wave captions.</summary>
+    /// <summary>The wave captions.</summary>
     public class WaveCaptionTests
     {
         private static ActionShield Shield(string name)
