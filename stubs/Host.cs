@@ -29,7 +29,7 @@ namespace StandIn
     {
         public const float FrameStep = 1f / 30f;
 
-        /// <summary>Every side effect recorded since the last reset: log, error, url, quit, analytics, scene, www, store, ads, social, prefs.</summary>
+        /// <summary>Every side effect recorded since the last reset: log, warning, error, url, quit, app, analytics, flurry, scene, www, store, ads, social, prefs.</summary>
         public static readonly List<HostEvent> Events = new List<HostEvent>();
 
         /// <summary>Where recorded side effects are printed as they happen; null prints nothing.</summary>

@@ -18,7 +18,6 @@ namespace UnityEngine
         internal static string ActiveScene = "Untitled";
         internal static readonly List<string> loadedScenes = new List<string>();
 
-        private static long orderCounter;
         private static int building;
         private static readonly List<MonoBehaviour> deferredAwake = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -32,11 +31,6 @@ namespace UnityEngine
 
         /// <summary>Called by Reset so each stand-in can clear its own static state.</summary>
         internal static event Action Resetting;
-
-        internal static long NextOrder()
-        {
-            return ++orderCounter;
-        }
 
         internal static void Reset()
         {

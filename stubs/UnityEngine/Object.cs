@@ -73,7 +73,6 @@ namespace UnityEngine
         internal Transform transformComponent;
         internal string sceneName;
         internal bool activeFlag = true;
-        internal readonly long order;
 
         public string tag = "Untagged";
 
@@ -89,7 +88,6 @@ namespace UnityEngine
         internal GameObject(string name, string scene)
         {
             this.name = name;
-            order = Engine.NextOrder();
             sceneName = scene;
             transformComponent = new Transform();
             Attach(transformComponent);
