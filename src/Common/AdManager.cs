@@ -276,12 +276,12 @@ namespace Dig.Common
                 {
                     if (Screen.dpi > 0)
                     {
-                        float iOSHeight = 50f;
+                        float bannerHeightDP = 50f;
                         // Tall screens (at least 2050 px and ratio above 1.8) take the 90 dp size
                         // directly.
                         if (Utils.ScreenHeight >= 2050 && Utils.ScreenRatio > 1.8)
                         {
-                            iOSHeight = 90f;
+                            bannerHeightDP = 90f;
                         }
                         else
                         {
@@ -291,19 +291,19 @@ namespace Dig.Common
 
                             if (screenHeightDP > 720)
                             {
-                                iOSHeight = 90;
+                                bannerHeightDP = 90;
                             }
                             else if (screenHeightDP > 400)
                             {
-                                iOSHeight = 50;
+                                bannerHeightDP = 50;
                             }
                             else
                             {
-                                iOSHeight = 32;
+                                bannerHeightDP = 32;
                             }
                         }
 
-                        float dpiHeight = iOSHeight * (Screen.dpi / 160f);
+                        float dpiHeight = bannerHeightDP * (Screen.dpi / 160f);
 
                         if (Utils.playerData.LoggedCalculatedAdHeight == false && dpiHeight - 10f > systemUIHeight)
                         {

@@ -431,7 +431,7 @@ namespace Dig.Common
 			return false;
 		}
 
-		//returns false if not enough gold available
+		//returns false if not enough crystals available
 		public bool BuyTrap(int cost)
 		{
 			if ((Crystal - cost) < 0)
